@@ -1,7 +1,6 @@
 #:project ../src/SERP.ContentService.Crawler.csproj
 using SERP.ContentService.Crawler;
 
-// Usage: dotnet run example/Example.cs -- <category page URL> <category alias>
 IParser parser = new VnexpressParser(null);
 foreach (var link in await parser.GetArticleLinks(new CrawlUrl(1, args[1], args[0]))) {
     var article = await parser.GetArticle(link);
