@@ -66,11 +66,11 @@ namespace SERP.ContentService.Crawler {
             var month = int.Parse(publishDate.Substring(publishDate.IndexOf("/") + 1, publishDate.LastIndexOf("/") - publishDate.IndexOf("/") - 1));
             var day = int.Parse(publishDate.Substring(0, publishDate.IndexOf("/")));
             // "08:05" splits at the colon into hour 8 and minute 5. Seconds are always 0.
-            var ho = int.Parse(publishOnTime.Substring(0, publishOnTime.IndexOf(":")));
-            var mi = int.Parse(publishOnTime.Substring(publishOnTime.IndexOf(":") + 1));
+            var hour = int.Parse(publishOnTime.Substring(0, publishOnTime.IndexOf(":")));
+            var minute = int.Parse(publishOnTime.Substring(publishOnTime.IndexOf(":") + 1));
             // The site gives local time, so the value keeps Unspecified kind instead of being
             // treated as UTC.
-            return new DateTime(year, month, day, ho, mi, 0, DateTimeKind.Unspecified);
+            return new DateTime(year, month, day, hour, minute, 0, DateTimeKind.Unspecified);
         }
     }
 }
