@@ -18,8 +18,8 @@ namespace SERP.ContentService.Crawler {
             var document = await BrowsingContext.New(config).OpenAsync(req => req.Content(raw));
             // Only headline links inside news items are collected, and their hrefs are passed on
             // exactly as the page gives them.
-            var listElements = document.QuerySelectorAll("article.item-news h2 a").Attr("href");
-            return listElements.Select(x => new CrawlUrl(startUrl.ApplicationId, startUrl.CategoryAlias, x));
+            var hrefs = document.QuerySelectorAll("article.item-news h2 a").Attr("href");
+            return hrefs.Select(x => new CrawlUrl(startUrl.ApplicationId, startUrl.CategoryAlias, x));
         }
 
         protected override async Task GetArticleContent(ArticleEntity article, CrawlUrl link) {
